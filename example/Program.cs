@@ -1,11 +1,12 @@
 // The start, in the Unity editor's and engine's place: lays out the scenes and prefabs, then plays input lines.
+using System;
 using System.Linq;
 using System.Reflection;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
-using Console = System.Console;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
@@ -21,7 +22,7 @@ public static class Program
                 Play(line);
                 Print();
             }
-            catch (System.Exception e) when (e is System.FormatException or System.ArgumentException or System.IndexOutOfRangeException)
+            catch (Exception e) when (e is FormatException or ArgumentException or IndexOutOfRangeException)
             {
                 Console.WriteLine("Input: N KEY... [@X,Y]");
             }
@@ -30,7 +31,7 @@ public static class Program
 
     public static void Load(int scene)
     {
-        SceneManager.scenes = new System.Action[] { () => new GameObject().AddComponent<MainMenu>(), Level };
+        SceneManager.scenes = new Action[] { () => new GameObject().AddComponent<MainMenu>(), Level };
         PhotonNetwork.prefabs["Player"] = Player;
         PhotonNetwork.prefabs["Enemy"] = Enemy;
         SceneManager.LoadScene(scene);
@@ -39,8 +40,8 @@ public static class Program
     // `N KEY... [@X,Y]`: N frames holding the keys, the mouse at screen (X, Y).
     public static void Play(string line)
     {
-        string[] words = line.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
-        var keys = words.Skip(1).Where(w => w[0] != '@').Select(w => System.Enum.Parse<KeyCode>(w, true)).ToHashSet();
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var keys = words.Skip(1).Where(w => w[0] != '@').Select(w => Enum.Parse<KeyCode>(w, true)).ToHashSet();
         foreach (string[] at in words.Where(w => w[0] == '@').Select(w => w[1..].Split(',')))
             mouse = new Vector3(float.Parse(at[0]), float.Parse(at[1]), 0);
         for (int frames = int.Parse(words[0]); frames > 0; frames--) Engine.Frame(keys, mouse);

@@ -237,8 +237,8 @@ public class Rigidbody : Component
     public float mass = 1;
     public bool isKinematic;
     public Vector3 velocity;
-    public void AddForceAtPosition(Vector3 force, Vector3 position) => velocity = velocity + force / mass;
-    void Update() => transform.position = transform.position + velocity * Time.deltaTime;
+    public void AddForceAtPosition(Vector3 force, Vector3 position) => velocity += force / mass;
+    void Update() => transform.position += velocity * Time.deltaTime;
 }
 
 // A bool parameter turning true starts its clip; when the clip has played, its event goes to the object.
