@@ -43,7 +43,7 @@ public static class Program
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         var keys = words.Skip(1).Where(w => w[0] != '@').Select(w => Enum.Parse<KeyCode>(w, true)).ToHashSet();
         foreach (string[] at in words.Where(w => w[0] == '@').Select(w => w[1..].Split(',')))
-            mouse = new Vector3(float.Parse(at[0]), float.Parse(at[1]), 0);
+            mouse = new(float.Parse(at[0]), float.Parse(at[1]), 0);
         for (int frames = int.Parse(words[0]); frames > 0; frames--) Engine.Frame(keys, mouse);
     }
 
@@ -53,15 +53,15 @@ public static class Program
         manager.player_prefab = "Player";
         manager.enemy = "Enemy";
         manager.spawn_point = new GameObject().transform;
-        manager.spawn_point.position = new Vector3(0, 2, 0);
+        manager.spawn_point.position = new(0, 2, 0);
         Rigidbody crate = new GameObject().AddComponent<Rigidbody>();
         crate.gameObject.AddComponent<Collider>();
-        crate.transform.position = new Vector3(-3, 0, 0);
+        crate.transform.position = new(-3, 0, 0);
     }
 
     static GameObject Player()
     {
-        GameObject root = new GameObject(), view = new GameObject(), body = new GameObject(), sword = new GameObject();
+        GameObject root = new(), view = new(), body = new(), sword = new();
         root.AddComponent<PhotonView>();
         view.transform.SetParent(root.transform);
         view.AddComponent<Camera>();
@@ -80,7 +80,7 @@ public static class Program
 
     static GameObject Enemy()
     {
-        GameObject enemy = new GameObject();
+        GameObject enemy = new();
         enemy.AddComponent<PhotonView>();
         enemy.AddComponent<NavMeshAgent>();
         enemy.AddComponent<Renderer>();

@@ -19,7 +19,7 @@ namespace UnityEngine.AI
 
         void Update()
         {
-            Vector3 from = transform.position, way = new Vector3(destination.x - from.x, 0, destination.z - from.z);
+            Vector3 from = transform.position, way = new(destination.x - from.x, 0, destination.z - from.z);
             transform.position = new Vector3(from.x, 0, from.z) + way.normalized * Math.Min(speed * Time.deltaTime, way.magnitude);
         }
     }

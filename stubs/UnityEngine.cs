@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: only what the scripts, the example and the tests call.
-// A scene is a list of objects, a frame 0.02 s, the ground y = 0; no renderer, physics engine or editor.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,28 +49,28 @@ public struct Vector2
     public Vector2(float x, float y) { this.x = x; this.y = y; }
     public float magnitude => MathF.Sqrt(x * x + y * y);
     public Vector2 normalized => magnitude > 1e-5f ? this * (1 / magnitude) : default;
-    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
 
     public static Vector2 SmoothDamp(Vector2 current, Vector2 target, ref Vector2 currentVelocity, float smoothTime) =>
-        new Vector2(Mathf.SmoothDamp(current.x, target.x, ref currentVelocity.x, smoothTime), Mathf.SmoothDamp(current.y, target.y, ref currentVelocity.y, smoothTime));
+        new(Mathf.SmoothDamp(current.x, target.x, ref currentVelocity.x, smoothTime), Mathf.SmoothDamp(current.y, target.y, ref currentVelocity.y, smoothTime));
 }
 
 public struct Vector3
 {
     public float x, y, z;
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public static Vector3 one => new Vector3(1, 1, 1);
+    public static Vector3 one => new(1, 1, 1);
     public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : default;
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+    public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator /(Vector3 a, float d) => a * (1 / d);
-    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+    public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
     public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
 
     public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) =>
-        new Vector3(Mathf.SmoothDamp(current.x, target.x, ref currentVelocity.x, smoothTime), Mathf.SmoothDamp(current.y, target.y, ref currentVelocity.y, smoothTime), Mathf.SmoothDamp(current.z, target.z, ref currentVelocity.z, smoothTime));
+        new(Mathf.SmoothDamp(current.x, target.x, ref currentVelocity.x, smoothTime), Mathf.SmoothDamp(current.y, target.y, ref currentVelocity.y, smoothTime), Mathf.SmoothDamp(current.z, target.z, ref currentVelocity.z, smoothTime));
 }
 
 public record struct Color(float r, float g, float b, float a)
@@ -156,9 +155,9 @@ public class Transform : Component
 {
     Vector3 localPosition;
     public Quaternion rotation;
-    public Transform parent { get; private set; }
+    public Transform parent;
     internal List<Transform> children = new();
-    Vector3 facing = new Vector3(0, 0, 1);
+    Vector3 facing = new(0, 0, 1);
 
     public Vector3 position
     {
@@ -182,7 +181,7 @@ public class Camera : Component
     public Vector3 WorldToScreenPoint(Vector3 position)
     {
         Vector3 eye = transform.position;
-        return new Vector3(eye.x - position.x, eye.z - position.z, eye.y - position.y);
+        return new(eye.x - position.x, eye.z - position.z, eye.y - position.y);
     }
 }
 
@@ -223,7 +222,7 @@ public class CharacterController : Collider
     public void Move(Vector3 motion)
     {
         Vector3 from = transform.position, to = from + motion;
-        transform.position = new Vector3(to.x, Math.Max(to.y, 0), to.z);
+        transform.position = new(to.x, Math.Max(to.y, 0), to.z);
         Vector3 moved = transform.position - from;
         velocity = moved / Time.deltaTime;
         foreach (Collider other in FindObjectsOfType<Collider>())

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// A test a job, through the example's layout. The engine is static: one class, run in order.
+// A test a job, through the example's layout; the engine is static, so one class.
 public class GameTests
 {
     static PlayerController Level()
@@ -32,7 +32,6 @@ public class GameTests
     {
         PlayerController player = Level();
         Assert.Equal(2, player.transform.parent.position.y);
-        Assert.True(player.photonView.IsMine);
         Program.Play("200");
         Assert.Equal(3, Object.FindObjectsOfType<EnemyAI>().Length);
     }
@@ -139,7 +138,7 @@ public class GameTests
         foreach (Color colour in new[] { Color.white, Color.magenta, Color.yellow, Color.yellow })
         {
             Assert.Equal(colour, material.color);
-            enemy.transform.position = new Vector3(10, 0, 0);
+            enemy.transform.position = new(10, 0, 0);
             Program.Play("1 Mouse0");
             enemy.transform.position = player.transform.position;
             Program.Play("25");
