@@ -36,6 +36,8 @@ namespace Photon.Pun
         public static bool AutomaticallySyncScene;
         public static string GameVersion;
         public static Room CurrentRoom;
+        // First in its room, or outside one.
+        public static bool IsMasterClient => CurrentRoom?.PlayerCount is null or 1;
         // Given by the host.
         public static Dictionary<string, Func<GameObject>> prefabs = new();
         static Dictionary<string, Room> rooms = new();
@@ -63,6 +65,8 @@ namespace Photon.Pun
             rooms[roomName] = new Room();
             JoinRoom(roomName);
         }
+
+        public static void Destroy(GameObject gameObject) => UnityEngine.Object.Destroy(gameObject);
 
         public static void LoadLevel(int levelNumber) => SceneManager.LoadScene(levelNumber);
 

@@ -25,6 +25,10 @@ public class GameTests
         Program.Play("1");
         Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
         Assert.NotNull(Object.FindObjectOfType<MainMenu>());
+        Program.Load(1);
+        Program.Play("260");
+        Assert.Empty(Object.FindObjectsOfType<EnemyAI>());
+        PhotonNetwork.CurrentRoom = null;
     }
 
     [Fact]

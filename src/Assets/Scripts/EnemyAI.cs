@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
+using Photon.Pun;
 
 public class EnemyAI : MonoBehaviour
 {
@@ -57,7 +58,7 @@ public class EnemyAI : MonoBehaviour
             }
             else if (HP < 0)
             {
-                Destroy(this.gameObject);
+                PhotonNetwork.Destroy(this.gameObject);
             }
 
         }

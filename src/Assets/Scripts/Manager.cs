@@ -19,7 +19,7 @@ public class Manager : MonoBehaviour
     public void Update()
     {
         timer -= Time.deltaTime;
-        if (timer < 0f)
+        if (timer < 0f && PhotonNetwork.IsMasterClient)
         {
             timer = 5f;
             for (int i = 0; i < 3; i++)
