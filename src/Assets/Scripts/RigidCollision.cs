@@ -15,6 +15,6 @@ public class RigidCollision : MonoBehaviour
 
         Vector3 pushDir = new Vector3(hit.moveDirection.x, 0, hit.moveDirection.z);
 
-        body.AddForceAtPosition(pushDir * pushPower / body.mass, hit.moveDirection); ;
+        body.AddForceAtPosition(pushDir * pushPower / body.mass, hit.moveDirection);
     }
 }
